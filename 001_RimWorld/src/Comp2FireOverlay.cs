@@ -1,0 +1,6 @@
+namespace RimWorld
+{
+    public class Comp2FireOverlay : CompFireOverlay
+    {
+    }
+}
