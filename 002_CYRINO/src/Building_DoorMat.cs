@@ -31,8 +31,8 @@ namespace CYRINO
 
 				// TryDropFilth is non-public, so reflection finds it; each call drops one carried
 				// filth, and only the first pawn per tile is handled.
-				MethodInfo thisFieldName = pawn.filth.GetType().GetMethod("TryDropFilth", BindingFlags.Instance | BindingFlags.NonPublic);
-				thisFieldName.Invoke(pawn.filth, null);
+				MethodInfo tryDropFilth = pawn.filth.GetType().GetMethod("TryDropFilth", BindingFlags.Instance | BindingFlags.NonPublic);
+				tryDropFilth.Invoke(pawn.filth, null);
 			}
 		}
 	}
