@@ -16,7 +16,7 @@ namespace QualitySurgeon
 		private static GameObject obj;
 
 		/// <summary>
-		/// May be constructed more than once; obj stays null until mau runs, so an instance built
+		/// May be constructed more than once; obj stays null until createLoader runs, so an instance built
 		/// before then can still schedule another run.
 		/// </summary>
 		public ModInitializer()
@@ -25,12 +25,12 @@ namespace QualitySurgeon
 			// is created a single time and kept across levels
 			if (obj == null)
 			{
-				// run mau when the map and all static constructors are initialized
-				LongEventHandler.ExecuteWhenFinished(mau);
+				// run createLoader when the map and all static constructors are initialized
+				LongEventHandler.ExecuteWhenFinished(createLoader);
 			}
 		}
 
-		public void mau()
+		public void createLoader()
 		{
 			// We create a dummy component that runs within the
 			// game loop, so code can be executed in the right context.

@@ -61,8 +61,8 @@ namespace QualitySurgeon
 			// Source is the game's private instance method; destination is the static extension
 			// whose first parameter takes the place of this.
 			MethodInfo patchWorkGiver_DoBill_MI = typeof(WorkGiver_DoBill).GetMethod("TryStartNewDoBillJob",  BindingFlags.NonPublic | BindingFlags.Instance);
-			MethodInfo Listed_Approachable_MI = typeof(QualitySurgeon).GetMethod("TryStartNewDoBillJob",  BindingFlags.Public | BindingFlags.Static);
-			if (!Detours.TryDetourFromTo(patchWorkGiver_DoBill_MI, Listed_Approachable_MI))
+			MethodInfo qualitySurgeon_MI = typeof(QualitySurgeon).GetMethod("TryStartNewDoBillJob",  BindingFlags.Public | BindingFlags.Static);
+			if (!Detours.TryDetourFromTo(patchWorkGiver_DoBill_MI, qualitySurgeon_MI))
 			{
 				Log.Error("QualitySurgeon: Failed detour WorkGiver_DoBill.TryStartNewDoBillJob");
 			}
