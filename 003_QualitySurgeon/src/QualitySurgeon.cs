@@ -39,20 +39,20 @@ namespace QualitySurgeon
 			{
 				return job;
 			}
-			Job job2 = new Job(JobDefOf.DoBill, (Thing)giver);
+			Job doBillJob = new Job(JobDefOf.DoBill, (Thing)giver);
 			// Reads the ingredients the work giver chose just before calling this; the list's
 			// order and counts are carried into the job.
 			List<ThingAmount> chosenIngThings = reflectchosenIngThings(self);
-			job2.targetQueueB = new List<LocalTargetInfo>(chosenIngThings.Count);
-			job2.countQueue = new List<int>(chosenIngThings.Count);
+			doBillJob.targetQueueB = new List<LocalTargetInfo>(chosenIngThings.Count);
+			doBillJob.countQueue = new List<int>(chosenIngThings.Count);
 			for (int j = 0; j < chosenIngThings.Count; j++)
 			{
-				job2.targetQueueB.Add(chosenIngThings[j].thing);
-				job2.countQueue.Add(chosenIngThings[j].count);
+				doBillJob.targetQueueB.Add(chosenIngThings[j].thing);
+				doBillJob.countQueue.Add(chosenIngThings[j].count);
 			}
-			job2.haulMode = HaulMode.ToCellNonStorage;
-			job2.bill = bill;
-			return job2;
+			doBillJob.haulMode = HaulMode.ToCellNonStorage;
+			doBillJob.bill = bill;
+			return doBillJob;
 		}
 
 		private static List<ThingAmount> reflectchosenIngThings(WorkGiver_DoBill workGiverBill)
@@ -83,11 +83,10 @@ namespace QualitySurgeon
 				return false;
 			}
 			// match bestmedic in #RecipeWorkerCounter::CanProvideIngredient () 
-			Map map = pawn.Map;
 			// Best is the highest surgery success chance among free humanlike colonists with
 			// Doctor work active who can move and manipulate. If none qualifies, bestMedic is null
 			// and every pawn is held back.
-			Pawn bestMedic = map.mapPawns.FreeColonists
+			Pawn bestMedic = pawn.Map.mapPawns.FreeColonists
 				.Where (p => checkPawn(p) && pawnCapable(p) && !p.Equals(GiverPawn (billGiver)))
 					.OrderByDescending (p => p.GetStatValue(StatDefOf.MedicalSurgerySuccessChance, true))
 						.FirstOrDefault ();
@@ -117,8 +116,7 @@ namespace QualitySurgeon
 
 		private static bool pawnCapable(Pawn p)
 		{
-			Pawn_HealthTracker health = p.health;
-			PawnCapacitiesHandler capacities = health.capacities;
+			PawnCapacitiesHandler capacities = p.health.capacities;
 			return capacities.CapableOf(PawnCapacityDefOf.Manipulation) 
 				&& capacities.CapableOf(PawnCapacityDefOf.Moving);
 		}
